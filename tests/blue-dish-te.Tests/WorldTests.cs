@@ -129,8 +129,11 @@ namespace zalvofen
 			StepTo(1, 3);
 			Assert.Equal(1, svet.beerGet());
 			Assert.True(svet.isPlayerMovable);
+			// the bottle comes back after a while, and the player still standing there drinks it
+			Frames(9);
+			Assert.Equal(2, svet.beerGet());
 
-			for (int i = 1; i < Svet.cBeerToDeath; i++)
+			for (int i = 2; i < Svet.cBeerToDeath; i++)
 			{
 				StepTo(1, 2);
 				StepTo(1, 3);
