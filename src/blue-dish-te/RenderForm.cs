@@ -73,7 +73,7 @@ namespace zalvofen
 
 		public RenderForm()
 		{
-			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
+			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.Opaque, true);
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(RenderForm));
 
 			this.ClientSize = new System.Drawing.Size(640, 480);
@@ -682,6 +682,7 @@ namespace zalvofen
 			if (0x000f == m.Msg)
 			{
 				Render();
+				base.WndProc (ref m);
 				SendNotifyMessage(Handle, 0x000f, IntPtr.Zero, IntPtr.Zero);
 			}
 			else

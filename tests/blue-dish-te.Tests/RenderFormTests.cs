@@ -67,6 +67,25 @@ namespace zalvofen
 		}
 
 		[Fact]
+		public void FramesKeepComingWhileADialogOnTopIsDrawn()
+		{
+			int framesWhenDrawn = -1, framesWhenClosed = -1;
+			Application.DoEvents(); // takes a quit that an earlier test's X posted, which would end the dialog at once
+			using (Form dialog = new Form())
+			using (Timer close = new Timer())
+			{
+				dialog.Paint += delegate { if (framesWhenDrawn < 0) framesWhenDrawn = Get<int>("loopsCount"); };
+				close.Interval = 500;
+				close.Tick += delegate { framesWhenClosed = Get<int>("loopsCount"); dialog.Close(); };
+				close.Start();
+				dialog.ShowDialog(form);
+			}
+
+			Assert.True(framesWhenDrawn >= 0);
+			Assert.True(framesWhenClosed > framesWhenDrawn + 1);
+		}
+
+		[Fact]
 		public void HeldKeysWalkTheLivingPlayer()
 		{
 			Hrac start = World.getHrac();
