@@ -77,6 +77,8 @@ namespace Microsoft.DirectX.Direct3D
 
 		/// <summary>
 		/// Draws the text into the device's back buffer, in the rectangle, aligned by the format.
+		/// Without WordBreak each line is laid out on its own, as D3DX does: aligned in the rectangle,
+		/// the block of lines placed vertically, and a line wider than the rectangle cut off by it.
 		/// </summary>
 		public void DrawText(Sprite sprite, string text, Rectangle rect, DrawTextFormat format, Color color)
 		{
@@ -84,17 +86,38 @@ namespace Microsoft.DirectX.Direct3D
 			using (Brush brush = new SolidBrush(color))
 			using (Graphics g = Graphics.FromImage(device.backBuffer))
 			{
-				if ((format & DrawTextFormat.WordBreak) == 0)
-					layout.FormatFlags = StringFormatFlags.NoWrap;
 				if ((format & DrawTextFormat.Center) != 0)
 					layout.Alignment = StringAlignment.Center;
 				else if ((format & DrawTextFormat.Right) != 0)
 					layout.Alignment = StringAlignment.Far;
+				if ((format & DrawTextFormat.WordBreak) != 0)
+				{
+					if ((format & DrawTextFormat.VerticalCenter) != 0)
+						layout.LineAlignment = StringAlignment.Center;
+					else if ((format & DrawTextFormat.Bottom) != 0)
+						layout.LineAlignment = StringAlignment.Far;
+					g.DrawString(text, font, brush, rect, layout);
+					return;
+				}
+				layout.FormatFlags = StringFormatFlags.NoWrap;
+				string[] lines = text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+				int lineHeight = (int)Math.Ceiling(font.GetHeight(g));
+				int top = rect.Top;
 				if ((format & DrawTextFormat.VerticalCenter) != 0)
-					layout.LineAlignment = StringAlignment.Center;
+					top += (rect.Height - lines.Length * lineHeight) / 2;
 				else if ((format & DrawTextFormat.Bottom) != 0)
-					layout.LineAlignment = StringAlignment.Far;
-				g.DrawString(text, font, brush, rect, layout);
+					top = rect.Bottom - lines.Length * lineHeight;
+				g.SetClip(rect);
+				for (int i = 0; i < lines.Length; i++)
+				{
+					int width = Math.Max(rect.Width, (int)Math.Ceiling(g.MeasureString(lines[i], font).Width));
+					int left = rect.Left;
+					if ((format & DrawTextFormat.Center) != 0)
+						left += (rect.Width - width) / 2;
+					else if ((format & DrawTextFormat.Right) != 0)
+						left = rect.Right - width;
+					g.DrawString(lines[i], font, brush, new Rectangle(left, top + i * lineHeight, width, lineHeight), layout);
+				}
 			}
 		}
 	}
