@@ -129,6 +129,10 @@ namespace zalvofen
 			StepTo(1, 3);
 			Assert.Equal(1, svet.beerGet());
 			Assert.True(svet.isPlayerMovable);
+			// the bottle is gone until it comes back: stepping on it again drinks nothing
+			StepTo(1, 2);
+			StepTo(1, 3);
+			Assert.Equal(1, svet.beerGet());
 			// the bottle comes back after a while, and the player still standing there drinks it
 			Frames(9);
 			Assert.Equal(2, svet.beerGet());
@@ -136,6 +140,7 @@ namespace zalvofen
 			for (int i = 2; i < Svet.cBeerToDeath; i++)
 			{
 				StepTo(1, 2);
+				Frames(9);
 				StepTo(1, 3);
 			}
 
@@ -153,7 +158,10 @@ namespace zalvofen
 
 			StepTo(1, 3);
 			Assert.Equal(1, svet.beerGet());
+			// the chips are gone until they come back, then the player standing there eats them
 			StepTo(1, 4);
+			Assert.Equal(1, svet.beerGet());
+			Frames(9);
 			Assert.Equal(0, svet.beerGet());
 			Assert.Equal(2, Field<int>(svet, "chipsCounter"));
 		}

@@ -126,8 +126,10 @@ namespace zalvofen
 		{
 			isPlayerOn=true;	//hrac stoji na objektu
 			if (!picked)
+			{
 				picked=true;
-			svet.beerRemove();		//odeber pivo
+				svet.beerRemove();		//odeber pivo
+			}
 			return false;
 		}
 

@@ -126,8 +126,10 @@ namespace zalvofen
 		{
 			isPlayerOn=true;	//hrac stoji na objektu
 			if (!picked)
+			{
 				picked=true;
-			svet.beerAdd();		//pridej pivo
+				svet.beerAdd();		//pridej pivo
+			}
 			return false;
 		}
 
