@@ -39,7 +39,6 @@ namespace zalvofen
             {
                 System.Windows.Forms.MessageBox.Show("Nepovedlo se nacist textury pro steny.");
                 System.Console.WriteLine(e);
-                return;
             }
 
             CustomVertex.PositionNormalTextured[] vertex;

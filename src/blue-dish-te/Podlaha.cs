@@ -33,7 +33,6 @@ namespace zalvofen
 			{
 				MessageBox.Show("Nepovedlo se nacist texturu pro podlahu.");
 				Console.WriteLine(e);
-				return;
 			}
 
 			vb = new VertexBuffer(

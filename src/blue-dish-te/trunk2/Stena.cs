@@ -44,7 +44,6 @@ namespace zalvofen
 			} catch(Exception e){
 				System.Windows.Forms.MessageBox.Show("Nepovedlo se nacist textury pro steny.");
 				Console.WriteLine(e);
-				return;
 			}
 			//z vertex bufferu - aby se steny generovali jako strip, takze potom uz nebude treba posouvat steny
 			//   protoze budou mit striktni smer - predni zastyguje prostor mezi P0 a P1, leva mezi P0 a P2

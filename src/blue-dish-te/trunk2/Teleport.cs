@@ -37,7 +37,6 @@ namespace zalvofen
 			} catch(Exception e){
 				MessageBox.Show("Nepovedlo se nacist texturu pro teleport.");
 				Console.WriteLine(e);
-				return;				
 			}
 
 			//vytvor bufer pro spodni texturu, ta se kresli kvuli FogColoru, takze se neda udelat v Stena.Render
