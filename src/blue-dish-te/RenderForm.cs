@@ -151,8 +151,8 @@ namespace zalvofen
 
 				//Mlha
 				device.RenderState.FogColor = Color.Black;
-				device.RenderState.FogStart = 0.1f;
-				device.RenderState.FogEnd = 100;
+				device.RenderState.FogStart = camNear;
+				device.RenderState.FogEnd = camFar;
 				device.RenderState.FogDensity = 0.05F;
 				device.RenderState.FogVertexMode = FogMode.Exp;
 				device.RenderState.FogEnable = true;
