@@ -527,13 +527,13 @@ namespace zalvofen
 				if (pressed == '1' || pressed == '+')
 				bRenderWireFrame = !bRenderWireFrame;
 			else 
-				if (pressed == '2' || pressed == 283)
+				if (pressed == '2' || pressed == 'ě')
 				bRenderNoLights = !bRenderNoLights;
 			else 
-				if (pressed == '3' || pressed == 353)
+				if (pressed == '3' || pressed == 'š')
 				bRenderNoFog = !bRenderNoFog;
 			else 
-				if (pressed == '4' || pressed == 269)
+				if (pressed == '4' || pressed == 'č')
 				bRenderNoTextures = !bRenderNoTextures;
 			else 
 				if (pressed == '\t') // vypsat helpy
