@@ -27,12 +27,11 @@ namespace zalvofen
             //načtení textur
             try
             {
-                Microsoft.DirectX.Direct3D.Texture t;
-                t = door = Microsoft.DirectX.Direct3D.TextureLoader.FromStream(device, (System.IO.Stream)dat.GetItem("textury/dvere.jpg"));
-                if (t == null)
+                door = Microsoft.DirectX.Direct3D.TextureLoader.FromStream(device, dat.GetItem("textury/dvere.jpg"));
+                if (door == null)
                     throw new Exception("Nelze nacist texturu.");
-                t = lem = Microsoft.DirectX.Direct3D.TextureLoader.FromStream(device, (System.IO.Stream)dat.GetItem("textury/dverelem.jpg"));
-                if (t == null)
+                lem = Microsoft.DirectX.Direct3D.TextureLoader.FromStream(device, dat.GetItem("textury/dverelem.jpg"));
+                if (lem == null)
                     throw new Exception("Nelze nacist texturu.");
             }
             catch (Exception e)

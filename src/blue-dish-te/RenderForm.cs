@@ -318,10 +318,10 @@ namespace zalvofen
 				if (tick == 0)
 					tick = Environment.TickCount;
 
-				dobaVykreslovani = (Environment.TickCount - LastTick)/(float)1000;
+				dobaVykreslovani = (Environment.TickCount - LastTick)/1000f;
 				LastTick = Environment.TickCount;
 
-				float timeElapsed = Math.Abs((Environment.TickCount - tick)/(long)1000);
+				float timeElapsed = Math.Abs((Environment.TickCount - tick)/1000);
 
 				if (timeElapsed > 0.5f)
 				{
@@ -475,8 +475,6 @@ namespace zalvofen
 			else 
 				if (pressed == 'k')
 			{
-				MouseState state = mouse.CurrentMouseState;
-
 				drzKrysu = !drzKrysu;
 				if (drzKrysu)
 					Cursor.Hide();
